@@ -79,7 +79,7 @@ namespace FleecaBankingSystem
             PhoneContact.Active = true;
             PhoneContact.Icon = ContactIcon.FleecaBank;
             PhoneContact.Name = "Fleeca Banking System";
-            ifruit.Contacts.Add(PhoneContact);
+            if (Enable_Phone_Contact) ifruit.Contacts.Add(PhoneContact);
 
             Tick += onTick;
 
@@ -431,7 +431,7 @@ namespace FleecaBankingSystem
                     }
                 }
             }
-            else
+            else if (Enable_ATM_use)
             {
                 Vector3 pos = Game.Player.Character.Position;
 
