@@ -137,25 +137,25 @@ namespace FleecaBankingSystem
                 Commission = Config.GetValue<float>("ADDON2", "COMMISSION", Commission);
                 // Balances are stored as floats and truncated to int when loaded into the ten
                 // account slots.
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 1 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 1 + "]", AccountBalances[0]);
                 AccountBalances[0] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 2 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 2 + "]", AccountBalances[1]);
                 AccountBalances[1] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 3 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 3 + "]", AccountBalances[2]);
                 AccountBalances[2] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 4 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 4 + "]", AccountBalances[3]);
                 AccountBalances[3] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 5 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 5 + "]", AccountBalances[4]);
                 AccountBalances[4] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 6 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 6 + "]", AccountBalances[5]);
                 AccountBalances[5] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 7 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 7 + "]", AccountBalances[6]);
                 AccountBalances[6] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 8 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 8 + "]", AccountBalances[7]);
                 AccountBalances[7] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 9 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 9 + "]", AccountBalances[8]);
                 AccountBalances[8] = (int)MoneyStored;
-                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 10 + "]", MoneyStored);
+                MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + 10 + "]", AccountBalances[9]);
                 AccountBalances[9] = (int)MoneyStored;
             }
             catch (Exception)
@@ -367,6 +367,7 @@ namespace FleecaBankingSystem
                 }
             }
 
+            bool NearAtm = false;
             // Checks every listed model. The other branch searches only for the Fleeca model.
             if (Enable_ATM_use && !Fleeca_ATMs_Only)
             {
@@ -390,6 +391,7 @@ namespace FleecaBankingSystem
                             // 1.25 units (below). In between, the player is walked closer.
                             if (GetDistance_VDIST2(Game.Player.Character.Position, AtmRange, "<", 3.0f))
                             {
+                                NearAtm = true;
                                 if (!GUIOn)
                                 {
                                     DisplayHelpTextThisFrame("Press ~INPUT_CONTEXT~ Use ATM");
@@ -402,8 +404,7 @@ namespace FleecaBankingSystem
                                     }
                                 }
                                 // Once started, the walk goes on each tick until the player is
-                                // within 1.25 units. Leaving the 3-unit range stops it being
-                                // checked.
+                                // within 1.25 units. Leaving the 3-unit range ends it (below).
                                 if (WalkingToAtm)
                                 {
                                     if (GetDistance_VDIST2(Game.Player.Character.Position, AtmRange, "<", 1.25f))
@@ -445,6 +446,7 @@ namespace FleecaBankingSystem
                         if (Enable_Markers) World.DrawMarker(MarkerType.VerticalCylinder, AtmRange, Vector3.Zero, Vector3.Zero, new Vector3(0.65f, 0.65f, 0.65f), Color.Lime);
                         if (GetDistance_VDIST2(Game.Player.Character.Position, AtmRange, "<", 3.0f))
                         {
+                            NearAtm = true;
                             if (!GUIOn)
                             {
                                 DisplayHelpTextThisFrame("Press ~INPUT_CONTEXT~ Use ATM");
@@ -480,6 +482,9 @@ namespace FleecaBankingSystem
                     }
                 }
             }
+
+            // Leaving the 3-unit range of every machine ends a walk that hasn't arrived.
+            if (!NearAtm) { WalkingToAtm = false; }
 
             if (PlayingAnim)
             {
@@ -557,10 +562,11 @@ namespace FleecaBankingSystem
                     {
                         MoneyStored = int.Parse(stuff);
                         Game.Player.Money -= int.Parse(stuff);
-                        // Adds to the stored value for the account number in currentbank and saves
-                        // right away.
-                        float MoneyStored1 = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + currentbank + "]", MoneyStored);
-                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + currentbank + "]", MoneyStored + MoneyStored1);
+                        // Adds to the stored value for the account in currentbank (keys are
+                        // numbered from 1) and saves right away.
+                        float MoneyStored1 = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", AccountBalances[currentbank]);
+                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", MoneyStored + MoneyStored1);
+                        AccountBalances[currentbank] = (int)(MoneyStored + MoneyStored1);
                         Config.Save();
 
 
@@ -588,19 +594,19 @@ namespace FleecaBankingSystem
                 if (stuff != "")
                 {
                     int Withdrawl = int.Parse(stuff);
-                    // The amount is checked against MoneyStored as it stands before the account
-                    // value is reread.
-                    if (Withdrawl <= MoneyStored)
+                    // The amount is checked against the balance of the account in currentbank.
+                    if (Withdrawl <= AccountBalances[currentbank])
                     {
-                        MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + currentbank + "]", MoneyStored) - int.Parse(stuff);
+                        MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", AccountBalances[currentbank]) - int.Parse(stuff);
                         Game.Player.Money += int.Parse(stuff);
 
-                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + currentbank + "]", MoneyStored);
+                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", MoneyStored);
+                        AccountBalances[currentbank] = (int)MoneyStored;
                         Config.Save();
                     }
                     else
                     {
-                        GTA.UI.Notification.Show("Office Assistant : boss you dont have that amount of money stored to withdraw, value: " + MoneyStored);
+                        GTA.UI.Notification.Show("Office Assistant : boss you dont have that amount of money stored to withdraw, value: " + AccountBalances[currentbank]);
                     }
                 }
             }

@@ -20,6 +20,7 @@ namespace FleecaBankingSystem.Tests
             foreach (string file in Directory.GetFiles(shipped)) { File.Copy(file, Path.Combine(folder, "scripts", "FleecaBankingSystem", Path.GetFileName(file))); }
             Directory.SetCurrentDirectory(folder);
             GameHost.Reset();
+            GUI.AccountBalances = Enumerable.Repeat(0, 10).ToList();
             GUI.GUIOn = false;
             GUI.CurrentScreen = GUI.GUIScreen.Main;
             FleecaBankingScript.IsUsingAtm = false;

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using GTA;
 using GTA.Math;
@@ -16,9 +17,7 @@ namespace FleecaBankingSystem.Tests
             Set("Settings.ini", "Settings", "CommissionFequencyMinutes", 2.5f);
             Set("Settings.ini", "Settings", "DrawAspect", "1.5,2");
             Set("Settings.ini", "Settings", "DrawCallsPerFrame", 3);
-            Set("Accounts.ini", "ADDON2", "COMMISSION", 0.1f);
-            Set("Accounts.ini", "ADDON2", "MONEYSTORED[1]", 100);
-            Set("Accounts.ini", "ADDON2", "MONEYSTORED[10]", 1000);
+            File.WriteAllText(Ini("Accounts.ini"), "[ADDON2]\nCOMMISSION = 0.1\nMONEYSTORED[1] = 100\nMONEYSTORED[10] = 1000\n");
 
             FleecaBankingScript script = new FleecaBankingScript();
 
