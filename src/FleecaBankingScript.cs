@@ -168,11 +168,11 @@ namespace FleecaBankingSystem
         /// Compares squared distances, so no square root is needed. For Radius 3, dist_2 is checked
         /// against 9. A Sign other than the four handled strings always returns false.
         /// </summary>
-        public static bool GetDistance_VDIST2(Vector3 _1, Vector3 _2, string Sign, float Radius)
+        public static bool GetDistance_VDIST2(Vector3 Position1, Vector3 Position2, string Sign, float Radius)
         {
             bool mbreturn = false;
             float radius_2 = Radius * Radius;
-            float dist_2 = Function.Call<float>(Hash.VDIST2, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
+            float dist_2 = Function.Call<float>(Hash.VDIST2, Position1.X, Position1.Y, Position1.Z, Position2.X, Position2.Y, Position2.Z);
 
             if (Sign.Equals("<="))
             {
@@ -549,31 +549,31 @@ namespace FleecaBankingSystem
         private void Deposit()
         {
             // Input is limited to 12 characters. An empty entry does nothing.
-            string stuff = Game.GetUserInput(WindowTitle.CELL_EMAIL_BOD, "", 12);
+            string input = Game.GetUserInput(WindowTitle.CELL_EMAIL_BOD, "", 12);
 
             try
             {
-                if (stuff != "")
+                if (input != "")
                 {
                     // Input that isn't a number, or is too large for an int, throws and is
                     // silently ignored by the empty catch.
-                    int deposit = int.Parse(stuff);
+                    int deposit = int.Parse(input);
                     if (deposit <= Game.Player.Money)
                     {
-                        MoneyStored = int.Parse(stuff);
-                        Game.Player.Money -= int.Parse(stuff);
+                        MoneyStored = int.Parse(input);
+                        Game.Player.Money -= int.Parse(input);
                         // Adds to the stored value for the account in currentbank (keys are
                         // numbered from 1) and saves right away.
-                        float MoneyStored1 = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", AccountBalances[currentbank]);
-                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", MoneyStored + MoneyStored1);
-                        AccountBalances[currentbank] = (int)(MoneyStored + MoneyStored1);
+                        float AccountMoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", AccountBalances[currentbank]);
+                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", MoneyStored + AccountMoneyStored);
+                        AccountBalances[currentbank] = (int)(MoneyStored + AccountMoneyStored);
                         Config.Save();
 
 
                     }
                     else
                     {
-                        GTA.UI.Notification.Show("Office Assistant : boss you dont have that amount of money to deposit: value: " + int.Parse(stuff));
+                        GTA.UI.Notification.Show("Office Assistant : boss you dont have that amount of money to deposit: value: " + int.Parse(input));
                     }
                 }
             }
@@ -587,18 +587,18 @@ namespace FleecaBankingSystem
         {
             // Same input rules as Deposit: at most 12 characters, empty ignored, bad numbers
             // silently dropped.
-            string stuff = Game.GetUserInput(WindowTitle.CELL_EMAIL_BOD, "", 12);
+            string input = Game.GetUserInput(WindowTitle.CELL_EMAIL_BOD, "", 12);
 
             try
             {
-                if (stuff != "")
+                if (input != "")
                 {
-                    int Withdrawl = int.Parse(stuff);
+                    int withdrawal = int.Parse(input);
                     // The amount is checked against the balance of the account in currentbank.
-                    if (Withdrawl <= AccountBalances[currentbank])
+                    if (withdrawal <= AccountBalances[currentbank])
                     {
-                        MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", AccountBalances[currentbank]) - int.Parse(stuff);
-                        Game.Player.Money += int.Parse(stuff);
+                        MoneyStored = Config.GetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", AccountBalances[currentbank]) - int.Parse(input);
+                        Game.Player.Money += int.Parse(input);
 
                         Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (currentbank + 1) + "]", MoneyStored);
                         AccountBalances[currentbank] = (int)MoneyStored;
