@@ -357,7 +357,7 @@ namespace FleecaBankingSystem
                         AccountBalances[i] = balance + (int)(balance * commissionvalue);
                         // Settings keys are numbered from 1 while the list index starts at 0,
                         // hence i + 1.
-                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (i + 1) + "]", (float)AccountBalances[i]);
+                        Config.SetValue<float>("ADDON2", "MONEYSTORED[" + (i + 1) + "]", AccountBalances[i]);
                         // Saves after every account, so a payout that stops partway still keeps
                         // the accounts already updated.
                         Config.Save();
@@ -377,7 +377,7 @@ namespace FleecaBankingSystem
 
                     // Searches a 30-unit radius for the nearest object of this model. Null means
                     // none was found.
-                    Prop Atm = Function.Call<Prop>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, pos.X, pos.Y, pos.Z, 30.0f, Function.Call<int>(Hash.GET_HASH_KEY, atm), 0, 0, 0); ;
+                    Prop Atm = Function.Call<Prop>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, pos.X, pos.Y, pos.Z, 30.0f, Function.Call<int>(Hash.GET_HASH_KEY, atm), 0, 0, 0);
                     if (Atm != null)
                     {
                         if (GetDistance_VDIST2(Game.Player.Character.Position, Atm.Position, "<", 30.0f))
@@ -436,7 +436,7 @@ namespace FleecaBankingSystem
             {
                 Vector3 pos = Game.Player.Character.Position;
 
-                Prop Atm = Function.Call<Prop>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, pos.X, pos.Y, pos.Z, 30.0f, Function.Call<int>(Hash.GET_HASH_KEY, "prop_fleeca_atm"), 0, 0, 0); ;
+                Prop Atm = Function.Call<Prop>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, pos.X, pos.Y, pos.Z, 30.0f, Function.Call<int>(Hash.GET_HASH_KEY, "prop_fleeca_atm"), 0, 0, 0);
                 if (Atm != null)
                 {
                     if (GetDistance_VDIST2(Game.Player.Character.Position, Atm.Position, "<", 30.0f))
@@ -525,7 +525,7 @@ namespace FleecaBankingSystem
             Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "CONFIRM_BEEP", "HUD_MINI_GAME_SOUNDSET");
             Function.Call(Hash.BEGIN_TEXT_COMMAND_THEFEED_POST, "STRING");
             Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, message); // message
-            int notificationhandle = Function.Call<int>(Hash.END_TEXT_COMMAND_THEFEED_POST_MESSAGETEXT, avatar, avatar, true, 0, title, author); // text
+            Function.Call(Hash.END_TEXT_COMMAND_THEFEED_POST_MESSAGETEXT, avatar, avatar, true, 0, title, author); // text
         }
 
 
